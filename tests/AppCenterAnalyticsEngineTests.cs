@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Loader;
 using System.Threading;
-using IXRIRIX.Analytics.AppCenter;
 using IXRIRIX.Common.Analytics;
 using Xunit;
 
