@@ -16,6 +16,7 @@ namespace IXRIRIX.Analytics.AppCenter
     {
         bool _isStarted = false;
         readonly string _appSecret;
+        Task _enabling = Task.CompletedTask;
 
         public AppCenterAnalyticsEngine(
             string appSecret)
@@ -37,7 +38,7 @@ namespace IXRIRIX.Analytics.AppCenter
             }
             // Fire-and-forget: Start returns before enabling finishes, and the rethrown exception
             // ends up in an unobserved task, so callers never see the failure.
-            Task.Run(async () =>
+            _enabling = _enabling.ContinueWith(async _ =>
             {
                 Logger.Debug("Enabling AppCenter...");
                 try
@@ -50,7 +51,7 @@ namespace IXRIRIX.Analytics.AppCenter
                     Logger.Warning($"Enabling AppCenter... Failed ({e.Message})");
                     throw;
                 }
-            });
+            }).Unwrap();
         }
 
         public void Stop()
@@ -58,7 +59,7 @@ namespace IXRIRIX.Analytics.AppCenter
             Logger.Trace();
             // Like Start, this returns before disabling completes; an event tracked right after
             // Stop may still be sent.
-            Task.Run(async () =>
+            _enabling = _enabling.ContinueWith(async _ =>
             {
                 Logger.Debug("Disabling AppCenter...");
                 try
@@ -71,7 +72,7 @@ namespace IXRIRIX.Analytics.AppCenter
                     Logger.Warning($"Disabling AppCenter... Failed ({e.Message})");
                     throw;
                 }
-            });
+            }).Unwrap();
         }
 
         public void SetUser(string user)
