@@ -91,7 +91,7 @@ namespace IXRIRIX.Analytics.AppCenter
                 // exactly what was sent.
                 var mrgProps = Analyst.MergedWithDefaultProps(props);
                 _Analytics.TrackEvent(category, mrgProps);
-                Logger.Trace(SaveForLogs(category: category, props: mrgProps));
+                Logger.Trace(FormatForLogs(category: category, props: mrgProps));
             }
         }
 
@@ -101,11 +101,11 @@ namespace IXRIRIX.Analytics.AppCenter
             {
                 var mrgProps = Analyst.MergedWithDefaultProps(props);
                 Crashes.TrackError(e, mrgProps);
-                Logger.Trace(SaveForLogs(ex: e, props: mrgProps));
+                Logger.Trace(FormatForLogs(ex: e, props: mrgProps));
             }
         }
 
-        static string SaveForLogs(
+        static string FormatForLogs(
             string category = null,
             Exception ex = null,
             IDictionary<string, string> props = null)
